@@ -404,10 +404,10 @@ public sealed class GameController : MonoBehaviour
                 yield return m_GamePanel.Refresh(stepData);
                 // isGaming is false here when something cleared it during Refresh, such as the
                 // panel's end event. The loop then leaves before the delay and before index moves
-                // on, so no later step is shown.
+                // on, so no later step is shown. OnGameOver has already run, so it is not called
+                // again: that would stop the lost clip it has just played.
                 if (isGaming == false)
                 {
-                    OnGameOver();
                     break;
                 }
 

@@ -390,7 +390,7 @@ public class GameStepData
         };
     }
 
-    public static GameStepData CreateNarratorStepData(float delay, DataType type, string msg, int power = -1, int signal = -1, string time = "")
+    public static GameStepData CreateNarratorStepData(float delay, DataType type, string msg = "", int power = -1, int signal = -1, string time = "")
     {
         return new GameStepData()
         {
@@ -434,7 +434,7 @@ public class GameStepData
     /// idx is the correct option index; msgs holds the reply posted for each option; subDelay is
     /// how long the choices stay open.
     /// </summary>
-    public static GameStepData CreateSelectStepData(float delay, DataType type, int idx, string[] strs, string[] msgs, float subDelay,
+    public static GameStepData CreateSelectStepData(float delay, DataType type, int idx, string[] strs, string[] msgs, float subDelay = 5,
          int power = -1, int signal = -1, string time = "")
     {
         return new GameStepData()
