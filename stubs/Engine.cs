@@ -208,7 +208,7 @@ namespace UnityEngine
     /// <summary>
     /// A running routine: a yielded IEnumerator runs to its end before the one that yielded it goes on.
     /// </summary>
-    public sealed class Coroutine
+    internal sealed class Coroutine
     {
         internal readonly MonoBehaviour m_Owner;
         internal readonly IEnumerator m_Routine;
@@ -251,11 +251,6 @@ namespace UnityEngine
     public class Object
     {
         public string name;
-
-        public override string ToString()
-        {
-            return name;
-        }
 
         /// <summary>
         /// Copies an object with its children and components under parent; references inside the
