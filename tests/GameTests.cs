@@ -62,8 +62,7 @@ public class GameTests
         Assert.False(Shown("StartPanel"));
         Assert.Equal(new[] { "GameController: stop", "GameController: play Music" }, m_Sounds);
         Assert.Equal("15:00", Text("TimeText"));
-        Assert.Equal(new[] { "Power_0", "Power_1", "Power_2", "Signal_0", "Signal_1", "Signal_2" },
-            Lines().Where(l => l.StartsWith("Power_") || l.StartsWith("Signal_")));
+        Assert.Equal(new[] { "Power_0", "Power_1", "Power_2", "Signal_0", "Signal_1", "Signal_2" }, Bars());
     }
 
     [Fact]
@@ -155,8 +154,7 @@ public class GameTests
     [Fact]
     public void StartLaunchesARunWithoutMusicAndPassHoldsTheScript()
     {
-        Engine.LoadScene(1);
-        Step(0.1f);
+        LoadGame();
         Program.Type("start");
         Step(0.1f);
         Assert.Equal("15:00", Text("TimeText"));
@@ -174,7 +172,7 @@ public class GameTests
     [Fact]
     public void ChatTitleAndListFollowTheirOperationsAndAChoiceMayHaveNoReplies()
     {
-        GamePanel panel = LoadGamePanel();
+        GamePanel panel = LoadGame();
         Refresh(panel, GameStepData.CreateChatStepData(0, DataType.Add, ChatType.Left, "a", "Title"));
         Refresh(panel, GameStepData.CreateChatStepData(0, DataType.Add, ChatType.Right, "b", "None"));
         Assert.Equal("Title", Text("ChatTitle"));
@@ -197,7 +195,7 @@ public class GameTests
     [Fact]
     public void BarsAreLitByCountAndMinusOneLeavesThem()
     {
-        GamePanel panel = LoadGamePanel();
+        GamePanel panel = LoadGame();
         Refresh(panel, GameStepData.CreateNoneData(0, 2, 1));
         Assert.Equal(new[] { "Power_0", "Power_1", "Signal_0" }, Bars());
         Refresh(panel, GameStepData.CreateNarratorStepData(0, DataType.Update));
@@ -218,12 +216,14 @@ public class GameTests
 
     private void BeginRun()
     {
-        Engine.LoadScene(1);
-        Step(0.1f);
+        LoadGame();
         Program.Type("Button");
     }
 
-    private GamePanel LoadGamePanel()
+    /// <summary>
+    /// The game scene after its first frame, and its GamePanel.
+    /// </summary>
+    private GamePanel LoadGame()
     {
         Engine.LoadScene(1);
         Step(0.1f);
