@@ -28,6 +28,13 @@ public class StartPanel : MonoBehaviour
 
     }
 
+    private void OnDisable()
+    {
+        // Hiding the panel stops ShowTips, so the tips are hidden here rather than left on for
+        // the next time the panel shows.
+        GameUtilities.SetActiveEx(tipsRoot, false);
+    }
+
     IEnumerator ShowTips()
     {
         GameUtilities.SetActiveEx(tipsRoot, true);

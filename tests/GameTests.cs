@@ -121,6 +121,7 @@ public class GameTests
         Program.Type("EndPanel");
         Assert.False(Shown("[EndPanel]"));
         Assert.True(Shown("StartPanel"));
+        Assert.False(Shown("Tips"));
         Program.Type("Button");
         Assert.Empty(Chat());
         Assert.Null(Text("NarratorText"));
