@@ -62,7 +62,7 @@ public class GamePanel : MonoBehaviour
     public IEnumerator Refresh(GameStepData stepData)
     {
         // Null or empty time keeps the current clock text.
-        if (stepData.Time != null && !string.IsNullOrEmpty(stepData.Time))
+        if (!string.IsNullOrEmpty(stepData.Time))
         {
             m_TimeText.text = stepData.Time;
         }
