@@ -431,10 +431,10 @@ public class GameStepData
     }
 
     /// <summary>
-    /// idx is the correct option index; msgs holds the reply posted for each option; subDelay is
-    /// how long the choices stay open.
+    /// items are the options shown; idx is the correct option index; msgs holds the reply posted
+    /// for each option; showTime is how long the choices stay open.
     /// </summary>
-    public static GameStepData CreateSelectStepData(float delay, DataType type, int idx, string[] strs, string[] msgs, float subDelay = 5,
+    public static GameStepData CreateSelectStepData(float delay, DataType type, int idx, string[] items, string[] msgs, float showTime = 5,
          int power = -1, int signal = -1, string time = "")
     {
         return new GameStepData()
@@ -449,9 +449,9 @@ public class GameStepData
             {
                 OpType = type,
                 RealIndex = idx,
-                SelectItem = strs,
+                SelectItem = items,
                 SelectMsgItem = msgs,
-                SelectShowTime = subDelay,
+                SelectShowTime = showTime,
             }
         };
     }
