@@ -293,9 +293,7 @@ public class GamePanel : MonoBehaviour
             // Forces the text layout now so sizeDelta holds the new height in the same frame.
             msgText.GetComponent<ContentSizeFitter>().SetLayoutVertical();
 
-            Vector2 sizeDelta = msgText.GetComponent<RectTransform>().sizeDelta;
-            RectTransform rt = this.gameObject.GetComponent<RectTransform>();
-            float height = sizeDelta.y;
+            float height = msgText.GetComponent<RectTransform>().sizeDelta.y;
             if(height < 36)
             {
                 height = 36;
@@ -316,7 +314,7 @@ public class GamePanel : MonoBehaviour
             {
                 msgText.alignment = TextAnchor.MiddleLeft;
             }
-            rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
+            GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
         }
     }
 
