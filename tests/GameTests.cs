@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each job through the start's scenes, its typed clicks and its screen, stepping game time in
-/// frames of 0.1 s without waiting.
+/// The game played through the start's scenes, its typed clicks and its screen, stepping game time
+/// in frames of 0.1 s without waiting.
 /// </summary>
 public class GameTests
 {
