@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class SceneManager : MonoBehaviour
 {
-    private string[] loadTexts = new string[] {"载入中", "载入中.", "载入中..", "载入中..." };
+    private string[] loadFrames = new string[] {"载入中", "载入中.", "载入中..", "载入中..." };
     private int index = 0;
     private float lastTime;
     [SerializeField]
@@ -29,14 +29,14 @@ public class SceneManager : MonoBehaviour
         {
             lastTime = Time.realtimeSinceStartup;
             index++;
-            if(index >= loadTexts.Length)
+            if(index >= loadFrames.Length)
             {
                 index = 0;
             }
         }
         if (loadText.gameObject.activeSelf)
         {
-            loadText.text = loadTexts[index];
+            loadText.text = loadFrames[index];
         }
     }
 
